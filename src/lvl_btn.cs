@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class lvl_btn : MonoBehaviour {
+    public Image circle_obj;
+    public RectTransform mask_trf;
+}
