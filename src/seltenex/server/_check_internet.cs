@@ -27,7 +27,7 @@ namespace seltenex.server
         }
         public IEnumerator checkInternetConnection()
         {
-            WWW www = new WWW("http://google.com");
+            WWW www = new WWW(_server._check_internet_url);
             yield return www;
             if (www.error != null)
             {

@@ -11,6 +11,8 @@ namespace seltenex.server
 
         public static string _upload_image_php_path = @"http://api.example/db/upload_image.php";
 
+        public static string _check_internet_url = @"http://google.com";
+
         public static string _encryption_password = "password";
 
         public static string _escape(string value)
