@@ -18,7 +18,7 @@ public static class Program
     {
         Configure();
         Build();
-        Wait(1);
+        Wait(2);
         Console.WriteLine("commands: click X Y | swipe X1 Y1 X2 Y2 | press NAME [ARG] | wait SECONDS | look | quit");
         for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit";)
         {

@@ -524,7 +524,7 @@ public class game_cs : MonoBehaviour {
                             onQuery=>{
                                 MemoriseLevel();
                                 geo_Game.SetActive(true);
-                                Level_json = onQuery;
+                                Level_json = "{\"Items\":["+string.Join(",",_data._json_array_item(onQuery,"json"))+"]}";
                                 print (Level_json);
                                 var results = _data._json_array(Level_json, "Items");
                                 if(Level_json != string.Empty && results.Length > 0){
