@@ -709,8 +709,8 @@ public class game_cs : MonoBehaviour {
                     }else{
                         jsonFull = jsonFull+","+ instance.GetComponent<Ball_cs>().current_json;
                     }
+                    count++;
                 }
-                count++;
             }
         jsonFull += "]}";
         print(jsonFull);
@@ -724,6 +724,9 @@ public class game_cs : MonoBehaviour {
         var jsonFull = string.Empty;
         int count = 0;
         foreach(GameObject instance in Instance_list){
+            if(instance == null){
+                continue;
+            }
             if(count == 0){
                 jsonFull+= instance.GetComponent<Ball_cs>().current_json;
             }else{
