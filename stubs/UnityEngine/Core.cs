@@ -264,7 +264,7 @@ namespace UnityEngine
         /// <summary>Empties the scene, its coroutines and the input.</summary>
         public static void Clear()
         {
-            foreach (GameObject o in objects) Kill(o);
+            foreach (GameObject o in objects.ToArray()) Kill(o);
             objects.Clear();
             coroutines.Clear();
             destroying.Clear();
