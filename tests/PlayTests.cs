@@ -8,8 +8,8 @@ using Xunit;
 public class PlayTests
 {
     // A shooter at (3.5, 0, 0) facing the origin, an orb in its line at (-3.5, 0, 0), one out of it.
-    const string shooter = "{\"type\":\"shoot\",\"pivot\":{\"x\":0,\"y\":0,\"z\":0},\"radius\":3.5,\"speed\":0}";
-    const string orbInLine = "{\"type\":\"ball\",\"pivot\":{\"x\":-7,\"y\":0,\"z\":0},\"radius\":3.5,\"speed\":0}";
+    public const string shooter = "{\"type\":\"shoot\",\"pivot\":{\"x\":0,\"y\":0,\"z\":0},\"radius\":3.5,\"speed\":0}";
+    public const string orbInLine = "{\"type\":\"ball\",\"pivot\":{\"x\":-7,\"y\":0,\"z\":0},\"radius\":3.5,\"speed\":0}";
     const string orbAside = "{\"type\":\"ball\",\"pivot\":{\"x\":0,\"y\":0,\"z\":-7},\"radius\":3.5,\"speed\":0}";
 
     public static void Level(params string[] items)
@@ -18,7 +18,7 @@ public class PlayTests
         if (items.Length > 0) Fixture.Sql("INSERT INTO Levels (level, version, json) VALUES ('C_1_L_1', '1', @p0)", string.Join(",", items));
     }
 
-    static string UserRow() => string.Join(",", Fixture.Sql("SELECT orbs, played, ad_show, onesignal FROM Users WHERE device_id = @p0", SystemInfo.deviceUniqueIdentifier));
+    public static string UserRow() => string.Join(",", Fixture.Sql("SELECT orbs, played, ad_show, onesignal FROM Users WHERE device_id = @p0", SystemInfo.deviceUniqueIdentifier));
 
     public static void Play(game_cs game)
     {
@@ -31,7 +31,7 @@ public class PlayTests
     static Vector3 Shooter(game_cs game) =>
         game.GetComponent<Camera>().WorldToScreenPoint(GameObject.FindGameObjectsWithTag("Shoot").Single().transform.position);
 
-    static void ShootAndFinish(game_cs game)
+    public static void ShootAndFinish(game_cs game)
     {
         Vector3 aim = Shooter(game);
         Program.Click(aim.x, aim.y);
