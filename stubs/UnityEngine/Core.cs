@@ -31,7 +31,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
 
         public static GameObject Instantiate(GameObject original) => original.Clone(true);
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) =>

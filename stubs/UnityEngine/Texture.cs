@@ -6,7 +6,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum RenderTextureFormat { Default, ARGB32 }
+    public enum RenderTextureFormat { Default }
     public enum RenderTextureReadWrite { Default, Linear, sRGB }
 
     public class Texture : Object
