@@ -94,7 +94,7 @@ public class EditorTests
     [Fact]
     public void Update_level_adds_a_levels_row_that_a_new_device_plays_back()
     {
-        PlayTests.Level();
+        Fixture.Level();
         game_cs game = Fixture.Start();
         Program.Press("btn_add_item_edit", "ball");
         Program.Press("btn_add_item_edit", "shoot");
@@ -108,7 +108,7 @@ public class EditorTests
         PlayerPrefs.DeleteAll();
         Program.Press("btn_Restart");
         Fixture.Until(() => Program.game != game);
-        PlayTests.Play(Program.game);
+        Fixture.Play(Program.game);
         Assert.Equal(placed, Program.game.Instance_list.Select(o => o.GetComponent<Ball_cs>().current_json));
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MySqlConnector;
 using UnityEngine;
 using Xunit;
@@ -46,5 +47,36 @@ static class Fixture
             rows.Add(string.Join("|", columns));
         }
         return rows;
+    }
+
+    // Chapter 1, level 1 on the server: a shooter at (3.5, 0, 0) facing the origin, an orb in its line at (-3.5, 0, 0), one out of it.
+    public const string shooter = "{\"type\":\"shoot\",\"pivot\":{\"x\":0,\"y\":0,\"z\":0},\"radius\":3.5,\"speed\":0}";
+    public const string orbInLine = "{\"type\":\"ball\",\"pivot\":{\"x\":-7,\"y\":0,\"z\":0},\"radius\":3.5,\"speed\":0}";
+    public const string orbAside = "{\"type\":\"ball\",\"pivot\":{\"x\":0,\"y\":0,\"z\":-7},\"radius\":3.5,\"speed\":0}";
+
+    public static void Level(params string[] items)
+    {
+        Sql("DELETE FROM Levels WHERE level = 'C_1_L_1'");
+        if (items.Length > 0) Sql("INSERT INTO Levels (level, version, json) VALUES ('C_1_L_1', '1', @p0)", string.Join(",", items));
+    }
+
+    public static string UserRow() => string.Join(",", Sql("SELECT orbs, played, ad_show, onesignal FROM Users WHERE device_id = @p0", SystemInfo.deviceUniqueIdentifier));
+
+    public static void Play(game_cs game)
+    {
+        Assert.True(Until(() => Program.Look().Contains("play button: on")));
+        Program.Press("act_PlayLevel");
+        Assert.True(Until(() => game.state == "game"));
+        Program.Wait(1); // the play button's own hiding ends 2.5 s after the press
+    }
+
+    public static Vector3 Shooter(game_cs game) =>
+        game.GetComponent<Camera>().WorldToScreenPoint(GameObject.FindGameObjectsWithTag("Shoot").Single().transform.position);
+
+    public static void ShootAndFinish(game_cs game)
+    {
+        Vector3 aim = Shooter(game);
+        Program.Click(aim.x, aim.y);
+        Assert.True(Until(() => game.state == "finish"));
     }
 }

@@ -70,16 +70,16 @@ public class PushTests
     {
         Fixture.Sql("DELETE FROM Users WHERE device_id = @p0", SystemInfo.deviceUniqueIdentifier);
         Fixture.Start();
-        Assert.True(Fixture.Until(() => PlayTests.UserRow() != ""));
+        Assert.True(Fixture.Until(() => Fixture.UserRow() != ""));
         string id = PlayerPrefs.GetString("onesignal_id");
         Fixture.Sql("UPDATE Users SET onesignal = '' WHERE device_id = @p0", SystemInfo.deviceUniqueIdentifier);
         game_cs game = Fixture.Start(keepPrefs: true);
-        Assert.True(Fixture.Until(() => PlayTests.UserRow().EndsWith("|" + id)));
+        Assert.True(Fixture.Until(() => Fixture.UserRow().EndsWith("|" + id)));
 
-        PlayTests.Level(PlayTests.shooter, PlayTests.orbInLine);
+        Fixture.Level(Fixture.shooter, Fixture.orbInLine);
         Fixture.Sql("UPDATE Users SET onesignal = '' WHERE device_id = @p0", SystemInfo.deviceUniqueIdentifier);
-        PlayTests.Play(game);
-        PlayTests.ShootAndFinish(game);
-        Assert.True(Fixture.Until(() => PlayTests.UserRow().EndsWith("|" + id)));
+        Fixture.Play(game);
+        Fixture.ShootAndFinish(game);
+        Assert.True(Fixture.Until(() => Fixture.UserRow().EndsWith("|" + id)));
     }
 }
