@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using seltenex.server;
 using UnityEngine;
@@ -103,13 +102,12 @@ public class ServerTests
     {
         var texture = new Texture2D(300, 200);
         texture.SetPixels(Enumerable.Range(0, 300 * 200).Select(i => i % 300 < 150 ? Color.red : Color.blue).ToArray());
-        string stored = Path.Combine(AppContext.BaseDirectory, "../../../../stubs/server/db/uploads/test_upload.jpg");
-        if (File.Exists(stored)) File.Delete(stored);
+        string name = "test_" + Guid.NewGuid().ToString("N") + ".jpg";
         bool? done = null;
-        _image_upload.upload(texture, "test_upload.jpg", () => done = true, () => done = false);
+        _image_upload.upload(texture, name, () => done = true, () => done = false);
         Fixture.Until(() => done != null);
         Assert.True(done);
-        byte[] jpeg = File.ReadAllBytes(stored);
+        byte[] jpeg = new System.Net.Http.HttpClient().GetByteArrayAsync(_server._upload_image_php_path.Replace("upload_image.php", "uploads/" + name)).Result;
         int frame = Enumerable.Range(2, jpeg.Length - 10).First(i => jpeg[i] == 0xFF && jpeg[i + 1] == 0xC0);
         Assert.Equal((0xFF, 0xD8), (jpeg[0], jpeg[1]));
         Assert.Equal((256, 256), (jpeg[frame + 7] << 8 | jpeg[frame + 8], jpeg[frame + 5] << 8 | jpeg[frame + 6]));
