@@ -80,6 +80,31 @@ public class PlayTests
     }
 
     [Fact]
+    public void Items_circle_their_pivot_at_their_speed_facing_it()
+    {
+        game_cs game = Fixture.Start(0.1f);
+        PlayerPrefs.SetString("json_C_1_L_1", "{\"Items\":[" + Fixture.shooter + ",{\"type\":\"ball\",\"pivot\":{\"x\":1,\"y\":0,\"z\":1},\"radius\":2,\"speed\":1}]}");
+        Program.Press("btn_generate_json");
+        Transform orb = game.Instance_list[1].transform;
+        Vector3 pivot = new Vector3(1, 0, 1), start = orb.position;
+        Program.Wait(1);
+        Assert.Equal(2, Vector3.Distance(orb.position, pivot), 3);
+        Assert.Equal((pivot - orb.position).normalized, orb.forward);
+        Assert.Equal(4 * System.Math.Sin(0.5), Vector3.Distance(orb.position, start), 1);
+    }
+
+    [Fact]
+    public void A_stone_bounces_off_a_bounce_item_onto_the_orb_behind_its_shooter()
+    {
+        Fixture.Level(Fixture.shooter, "{\"type\":\"bounce\",\"pivot\":{\"x\":-7,\"y\":0,\"z\":0},\"radius\":3.5,\"speed\":0}",
+            "{\"type\":\"ball\",\"pivot\":{\"x\":10.5,\"y\":0,\"z\":0},\"radius\":3.5,\"speed\":0}");
+        game_cs game = Fixture.Start();
+        Fixture.Play(game);
+        Fixture.ShootAndFinish(game);
+        Assert.Equal(1, PlayerPrefs.GetInt("colect_C_1_L_1"));
+    }
+
+    [Fact]
     public void Hitting_every_orb_finishes_the_level_with_its_orbs()
     {
         Fixture.Level(Fixture.shooter, Fixture.orbInLine);

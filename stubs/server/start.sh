@@ -17,10 +17,10 @@ if (( ${#missing[@]} )); then
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null
 fi
 
-if ! mariadb-admin ping --silent 2>/dev/null; then
+if ! mariadb-admin ping --silent >/dev/null 2>&1; then
   mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
   setsid mysqld_safe >/dev/null 2>&1 < /dev/null &
-  for _ in $(seq 60); do mariadb-admin ping --silent 2>/dev/null && break; sleep 0.5; done
+  for _ in $(seq 60); do mariadb-admin ping --silent >/dev/null 2>&1 && break; sleep 0.5; done
 fi
 mariadb -e "CREATE DATABASE IF NOT EXISTS MagicOrbs;
   CREATE USER IF NOT EXISTS 'game'@'localhost' IDENTIFIED BY 'game';
