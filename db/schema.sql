@@ -14,3 +14,9 @@ CREATE TABLE IF NOT EXISTS `Levels` (
   `version` VARCHAR(64) NOT NULL DEFAULT '',
   `json` TEXT NOT NULL DEFAULT ''
 );
+
+-- Chapter 1, level 1, so that a new server has a level to play: a shooter, an orb in its line,
+-- one circling the middle and one aside.
+INSERT INTO `Levels` (`level`, `version`, `json`)
+SELECT 'C_1_L_1', '1', '{"type":"shoot","pivot":{"x":0.0,"y":0.0,"z":0.0},"radius":3.5,"speed":0.0},{"type":"ball","pivot":{"x":-7.0,"y":0.0,"z":0.0},"radius":3.5,"speed":0.0},{"type":"ball","pivot":{"x":0.0,"y":0.0,"z":0.0},"radius":2.0,"speed":1.5},{"type":"ball","pivot":{"x":0.0,"y":0.0,"z":-7.0},"radius":3.5,"speed":0.0}'
+FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM `Levels` WHERE `level` = 'C_1_L_1');
