@@ -264,7 +264,6 @@ namespace UnityEngine
         public static void Clear()
         {
             foreach (GameObject o in objects.ToArray()) Kill(o);
-            objects.Clear();
             coroutines.Clear();
             destroying.Clear();
             levelToLoad = null;
