@@ -259,8 +259,9 @@ public class HelperTests
         string path = Path.GetTempFileName();
         File.WriteAllText(path, json);
         Assert.Equal(json, _data._read_file(path));
-        var target = new GameObject("target");
+        var target = new GameObject("target", typeof(_costum_wave));
         data._deserilaze_game_object(target, path);
+        Assert.Single(target.GetComponents(typeof(_costum_wave)));
         Assert.Equal(("saved", new Vector3(1, 2, 3)), (target.name, target.transform.position));
         Assert.Equal(45, target.transform.localEulerAngles.y, 3);
         Assert.Equal((40f, 3f), (target.GetComponent<Camera>().fieldOfView, target.GetComponent<Rigidbody>().mass));

@@ -47,11 +47,16 @@ public class ServerTests
     }
 
     [Fact]
-    public void Update_changes_the_rows_its_condition_names()
+    public void Update_changes_the_rows_its_condition_names_and_raises_its_event()
     {
         bool done = false;
+        int events = 0;
+        _events._delegate count = () => events++;
+        _events._update_complete += count;
         _update.update("Users", new string[,] { { "orbs", "7" }, { "onesignal", "x'y" } }, "WHERE device_id = 'lib-a'", () => done = true, null);
         Fixture.Until(() => done);
+        _events._update_complete -= count;
+        Assert.Equal(1, events);
         Assert.Equal(new[] { "lib-a|7|x'y", "lib-b|1|" }, Fixture.Sql("SELECT device_id, orbs, onesignal FROM Users WHERE device_id LIKE @p0 ORDER BY device_id", "lib-%"));
     }
 

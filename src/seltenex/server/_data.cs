@@ -131,7 +131,7 @@ namespace seltenex.server
             {
                 print(item.Key);
                 
-                Component _component = GetComponent(item.Key);
+                Component _component = _object.GetComponent(item.Key);
                 
                 if (ifEngineClasses(item.Key, _object) == false)
                 {

@@ -86,6 +86,7 @@ namespace seltenex.server
             else
             {
                 _out_json = "{\"Items\": " + PHP.text + "}";
+                seltenex.server._events.update_complete();
                 if (_complete_delegat != null)
                 {
                     _complete_delegat();
