@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MySqlConnector;
+using seltenex.server;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +11,10 @@ using Xunit;
 
 static class Fixture
 {
+    /// <summary>The tests' own database beside the game's (stubs/server/start.sh makes both), so that the game's stays as it was.</summary>
+    public const string Database = "MagicOrbs_tests";
+    static Fixture() => _server._db_name = Database;
+
     /// <summary>The game in the start's scene, from a clean scene and (unless kept) empty player prefs.</summary>
     public static game_cs Start(float seconds = 2, bool keepPrefs = false)
     {
@@ -34,7 +39,7 @@ static class Fixture
     /// <summary>Runs SQL with the values as @p0, @p1...; each row's columns joined by '|'.</summary>
     public static List<string> Sql(string sql, params object[] values)
     {
-        using var connection = new MySqlConnection("Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=game;Password=game;Database=MagicOrbs");
+        using var connection = new MySqlConnection("Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=game;Password=game;Database=" + Database);
         connection.Open();
         using var command = new MySqlCommand(sql, connection);
         for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("@p" + i, values[i]);

@@ -22,10 +22,13 @@ if ! mariadb-admin ping --silent >/dev/null 2>&1; then
   setsid mysqld_safe >/dev/null 2>&1 < /dev/null &
   for _ in $(seq 60); do mariadb-admin ping --silent >/dev/null 2>&1 && break; sleep 0.5; done
 fi
-mariadb -e "CREATE DATABASE IF NOT EXISTS MagicOrbs;
-  CREATE USER IF NOT EXISTS 'game'@'localhost' IDENTIFIED BY 'game';
-  GRANT ALL ON MagicOrbs.* TO 'game'@'localhost';"
-mariadb MagicOrbs < "$root/db/schema.sql"
+# MagicOrbs is the game's database; MagicOrbs_tests is the tests' own.
+for db in MagicOrbs MagicOrbs_tests; do
+  mariadb -e "CREATE DATABASE IF NOT EXISTS $db;
+    CREATE USER IF NOT EXISTS 'game'@'localhost' IDENTIFIED BY 'game';
+    GRANT ALL ON $db.* TO 'game'@'localhost';"
+  mariadb "$db" < "$root/db/schema.sql"
+done
 
 if ! curl -sf -o /dev/null "http://$address/"; then
   setsid php -S "$address" -t "$here" >/tmp/game-server.log 2>&1 < /dev/null &
