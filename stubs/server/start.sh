@@ -23,10 +23,9 @@ if ! mariadb-admin ping --silent >/dev/null 2>&1; then
   for _ in $(seq 60); do mariadb-admin ping --silent >/dev/null 2>&1 && break; sleep 0.5; done
 fi
 # MagicOrbs is the game's database; MagicOrbs_tests is the tests' own.
+mariadb -e "CREATE USER IF NOT EXISTS 'game'@'localhost' IDENTIFIED BY 'game';"
 for db in MagicOrbs MagicOrbs_tests; do
-  mariadb -e "CREATE DATABASE IF NOT EXISTS $db;
-    CREATE USER IF NOT EXISTS 'game'@'localhost' IDENTIFIED BY 'game';
-    GRANT ALL ON $db.* TO 'game'@'localhost';"
+  mariadb -e "CREATE DATABASE IF NOT EXISTS $db; GRANT ALL ON $db.* TO 'game'@'localhost';"
   mariadb "$db" < "$root/db/schema.sql"
 done
 
