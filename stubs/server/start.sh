@@ -18,6 +18,8 @@ if (( ${#missing[@]} )); then
 fi
 
 if ! mariadb-admin ping --silent >/dev/null 2>&1; then
+  # A server killed just before (with the last session) takes a moment to exit; mysqld_safe won't start beside it.
+  for _ in $(seq 60); do pgrep -x mariadbd >/dev/null || break; sleep 0.5; done
   mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
   setsid mysqld_safe >/dev/null 2>&1 < /dev/null &
   for _ in $(seq 60); do mariadb-admin ping --silent >/dev/null 2>&1 && break; sleep 0.5; done
