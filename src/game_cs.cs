@@ -114,7 +114,7 @@ public class game_cs : MonoBehaviour {
                 new string[]{
                     "device_id"
                 },
-                "WHERE device_id = '"+SystemInfo.deviceUniqueIdentifier+"'",
+                "WHERE device_id = ?",
                 "id",
                 "ASC",
                 onQuery=>{
@@ -129,9 +129,10 @@ public class game_cs : MonoBehaviour {
                                 { "ad_show", ad_show.ToString() },
                                 { "onesignal", PlayerPrefs.GetString("onesignal_id") }
                             },
-                            "WHERE device_id = '"+ SystemInfo.deviceUniqueIdentifier +"'",
+                            "WHERE device_id = ?",
                             null,
-                            null
+                            null,
+                            SystemInfo.deviceUniqueIdentifier
                         );
                     }else{
                         _insert.insert(
@@ -148,7 +149,8 @@ public class game_cs : MonoBehaviour {
                     
                 },
                 onFail => {
-                }
+                },
+                SystemInfo.deviceUniqueIdentifier
             );
         }
     }
@@ -284,9 +286,10 @@ public class game_cs : MonoBehaviour {
                 { "ad_show", ad_show.ToString() },
                 { "onesignal", PlayerPrefs.GetString("onesignal_id") }
             },
-            "WHERE device_id = '"+ SystemInfo.deviceUniqueIdentifier +"'",
+            "WHERE device_id = ?",
             null,
-            null
+            null,
+            SystemInfo.deviceUniqueIdentifier
         );
         if(adShow_interval >= 3){
             EasyMobile.Advertising.LoadInterstitialAd();
@@ -505,7 +508,7 @@ public class game_cs : MonoBehaviour {
         TotalOrbs_obj.GetComponent<Animation>().Play("total_orbs_out");
         yield return new WaitForSeconds(1.5f);
         string key = "C_" + Chapter.ToString()+"_L_" + Level.ToString();
-        string condition = " WHERE level = '" + key +"'";
+        string condition = " WHERE level = ?";
         _check_internet.check(
             onConnection => {
                 if(onConnection){
@@ -544,7 +547,8 @@ public class game_cs : MonoBehaviour {
                             },
                             onFail=>{
                                 loading_level = false;
-                            }
+                            },
+                            key
                         );
                     }else{
                         MemoriseLevel();

@@ -38,7 +38,7 @@ public class ServerTests
         int events = 0;
         _events._delegate count = () => events++;
         _events._select_complete += count;
-        _select.select("Users", new[] { "device_id", "orbs" }, " WHERE device_id LIKE 'lib-%'", "orbs", "ASC", json => answer = json, json => answer = "failed");
+        _select.select("Users", new[] { "device_id", "orbs" }, " WHERE device_id LIKE ?", "orbs", "ASC", json => answer = json, json => answer = "failed", "lib-%");
         Fixture.Until(() => answer != null);
         _events._select_complete -= count;
         Assert.Equal(1, events);
@@ -53,7 +53,7 @@ public class ServerTests
         int events = 0;
         _events._delegate count = () => events++;
         _events._update_complete += count;
-        _update.update("Users", new string[,] { { "orbs", "7" }, { "onesignal", "x'y" } }, "WHERE device_id = 'lib-a'", () => done = true, null);
+        _update.update("Users", new string[,] { { "orbs", "7" }, { "onesignal", "x'y" } }, "WHERE device_id = ?", () => done = true, null, "lib-a");
         Fixture.Until(() => done);
         _events._update_complete -= count;
         Assert.Equal(1, events);
@@ -67,7 +67,7 @@ public class ServerTests
         int events = 0;
         _events._delegate count = () => events++;
         _events._delete_complete += count;
-        _delete.delete("Users", "WHERE device_id = 'lib-a'", () => done = true, null);
+        _delete.delete("Users", "WHERE device_id = ?", () => done = true, null, "lib-a");
         Fixture.Until(() => done);
         _events._delete_complete -= count;
         Assert.Equal(1, events);

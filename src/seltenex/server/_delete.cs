@@ -15,6 +15,7 @@ namespace seltenex.server
         public bool loading = false;
         public string table;
         public string condition;
+        public string[] condition_values = new string[0];
         public string _out_json;
 
         string sql = string.Empty;
@@ -22,13 +23,14 @@ namespace seltenex.server
         string value_items;
         string path;
 
-        public static void delete(string table,string condition,Delegate onComplete,Delegate onFail)
+        public static void delete(string table,string condition,Delegate onComplete,Delegate onFail, params string[] condition_values)
         {
             GameObject _this = new GameObject("lib delete object");
             _delete _script = _this.AddComponent<_delete>();
 
             _script.table = table;
             _script.condition = condition;
+            _script.condition_values = condition_values;
             _script._complete_delegat = onComplete;
             _script._fail_delegat = onFail;
             _script.delete();
@@ -41,7 +43,7 @@ namespace seltenex.server
 
             sql = "DELETE"
            + " FROM"
-                + " `" + table + "`"
+                + " " + _server._name(table)
             + " " + condition;
 
             StartCoroutine(php());
@@ -55,6 +57,10 @@ namespace seltenex.server
             form.AddField("PROC", "DELETE");
             form.AddField("DB", _server._db_name);
             form.AddField("SQL", sql);
+            foreach (string value in condition_values)
+            {
+                form.AddField("PARAMS[]", value);
+            }
 
             print(sql);
 

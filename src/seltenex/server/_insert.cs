@@ -46,18 +46,18 @@ namespace seltenex.server
             {
                 if (i == 0)
                 {
-                    insert_items += items[i, 0];
-                    value_items += "'" + _server._escape(items[i, 1]) + "'";
+                    insert_items += _server._name(items[i, 0]);
+                    value_items += "?";
                 }
                 else
                 {
-                    insert_items += "," + items[i, 0];
-                    value_items += ",'" + _server._escape(items[i, 1]) + "'";
+                    insert_items += "," + _server._name(items[i, 0]);
+                    value_items += ",?";
                 }
 
             }
 
-            sql = "INSERT INTO `" + table + "`(" + insert_items + ") "
+            sql = "INSERT INTO " + _server._name(table) + "(" + insert_items + ") "
             + "VALUES "
             + "(" + value_items + ")";
 
@@ -73,6 +73,10 @@ namespace seltenex.server
             form.AddField("PROC", "INSERT");
             form.AddField("DB", _server._db_name);
             form.AddField("SQL", sql);
+            for (int i = 0; i < items.Length / 2; i++)
+            {
+                form.AddField("PARAMS[]", items[i, 1]);
+            }
 
             print(path);
             print(sql);

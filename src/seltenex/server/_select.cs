@@ -19,6 +19,7 @@ namespace seltenex.server
         public string condition;
         public string sort_by;
         public string order_by;
+        public string[] condition_values = new string[0];
 
         public string out_json;
 
@@ -28,7 +29,7 @@ namespace seltenex.server
 
         string path;
 
-        public static void select(string table,string[] items_ar, string condition, string sort_by, string order_by, Delegate onComplete,Delegate onFail)
+        public static void select(string table,string[] items_ar, string condition, string sort_by, string order_by, Delegate onComplete,Delegate onFail, params string[] condition_values)
         {
             GameObject _this = new GameObject("lib select object");
             _select _script = _this.AddComponent<_select>();
@@ -38,6 +39,7 @@ namespace seltenex.server
             _script.condition = condition;
             _script.sort_by = sort_by;
             _script.order_by = order_by;
+            _script.condition_values = condition_values;
 
             _script._complete_delegat = onComplete;
             _script._fail_delegat = onFail;         
@@ -62,17 +64,17 @@ namespace seltenex.server
                 {
                     _comma = ",";
                 }
-                select_items += _comma + "`" + item + "`";
+                select_items += _comma + _server._name(item);
                 _i++;
 
             }
             
             if (sort_by != string.Empty)
             {
-                condition += " ORDER BY "+sort_by+" "+order_by;
+                condition += " ORDER BY "+_server._name(sort_by)+" "+order_by;
             }
 
-            sql = "SELECT "+ select_items + " FROM `" + table + "`"+condition;
+            sql = "SELECT "+ select_items + " FROM " + _server._name(table) + condition;
 
             StartCoroutine(_select_php());
         }
@@ -87,6 +89,10 @@ namespace seltenex.server
             form.AddField("PROC", "SELECT ORIGINAL");
             form.AddField("DB", _server._db_name);
             form.AddField("SQL",sql);            
+            foreach (string value in condition_values)
+            {
+                form.AddField("PARAMS[]", value);
+            }
 
             WWW PHP = new WWW(path, form);
             yield return PHP;

@@ -23,6 +23,12 @@ namespace seltenex.server
             }
             return value.Replace("\\", "\\\\").Replace("'", "\\'");
         }
+
+        /// <summary>A table or column name, quoted for SQL.</summary>
+        public static string _name(string name)
+        {
+            return "`" + name.Replace("`", "``") + "`";
+        }
     }
 
     class _events : MonoBehaviour

@@ -16,12 +16,14 @@ namespace seltenex.server
         string table;
         string[,] items;
         string condition;
+        string[] condition_values;
+        List<string> values = new List<string>();
         public string _out_json;
 
         string sql = string.Empty;
         string path;
 
-        public static void update(string table, string[,] items, string condition,Delegate onComplete,Delegate onFail)
+        public static void update(string table, string[,] items, string condition,Delegate onComplete,Delegate onFail, params string[] condition_values)
         {
             GameObject _this = new GameObject("lib update object");
             _update _script = _this.AddComponent<_update>();
@@ -29,6 +31,7 @@ namespace seltenex.server
             _script.table = table;
             _script.items = items;
             _script.condition = condition;
+            _script.condition_values = condition_values;
 
             _script._complete_delegat = onComplete;
             _script._fail_delegat = onFail;
@@ -40,20 +43,23 @@ namespace seltenex.server
             path = _server.server_php;
 
             string update_vars = string.Empty;
+            values.Clear();
 
             for (int i = 0; i < items.Length / 2; i++)
             {
                 if (i == 0)
                 {
-                    update_vars += "`" + items[i, 0] + "`='" + _server._escape(items[i, 1]) + "'";
+                    update_vars += _server._name(items[i, 0]) + "=?";
                 }
                 else
                 {
-                    update_vars += ",`" + items[i, 0] + "`='" + _server._escape(items[i, 1]) + "'";
+                    update_vars += "," + _server._name(items[i, 0]) + "=?";
                 }
+                values.Add(items[i, 1]);
             }
+            values.AddRange(condition_values);
 
-            sql = "UPDATE `" + table + "` SET "
+            sql = "UPDATE " + _server._name(table) + " SET "
             + update_vars
             + " " + condition;
 
@@ -68,6 +74,10 @@ namespace seltenex.server
             form.AddField("PROC", "UPDATE");
             form.AddField("DB", _server._db_name);
             form.AddField("SQL", sql);
+            foreach (string value in values)
+            {
+                form.AddField("PARAMS[]", value);
+            }
 
             print(sql);
 
