@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using seltenex.onesignal;
@@ -39,13 +40,16 @@ public class PushTests
     {
         var push = Fixture.Start(0.2f).GetComponent<_onesignal_object>();
         OneSignal.delivered.Clear();
-        string before = DateTime.Now.ToUniversalTime().AddSeconds(60).ToString("U");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        DateTime before = DateTime.UtcNow.AddSeconds(59);
         string printed = Printed(() => push.SendNotification(push._userId, "Come back", "level 3", 60));
-        string after = DateTime.Now.ToUniversalTime().AddSeconds(60).ToString("U");
+        CultureInfo.CurrentCulture = culture;
         Dictionary<string, object> sent = OneSignal.delivered.Single();
         Assert.Equal("Come back", ((Dictionary<string, string>)sent["contents"])["en"]);
         Assert.Equal(new[] { push._userId }, (List<string>)sent["include_player_ids"]);
-        Assert.Contains((string)sent["send_after"], new[] { before, after });
+        DateTime sendAfter = DateTime.ParseExact((string)sent["send_after"], "yyyy-MM-dd HH:mm:ss 'GMT'zzz", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+        Assert.InRange(sendAfter, before, DateTime.UtcNow.AddSeconds(60));
         Assert.Equal("level 3", ((Dictionary<string, object>)sent["data"])["data"]);
         Assert.Contains("[push] received: Come back", printed);
         Assert.EndsWith("notification sent" + Environment.NewLine, printed);

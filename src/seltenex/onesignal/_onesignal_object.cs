@@ -104,7 +104,7 @@ namespace seltenex.onesignal
 
         /// <summary>
         /// Builds the push request for one target player. Example: delay 60 sets send_after to one
-        /// minute past the current UTC time, formatted with the "U" pattern.
+        /// minute past the current UTC time, as "2026-12-14 10:01:00 GMT+0000" whatever the culture.
         /// </summary>
         public void SendNotification(string target_id, string message, string data, int delay = 0)
         {
@@ -114,7 +114,7 @@ namespace seltenex.onesignal
             // The message body is sent under the "en" language key only.
             noti["contents"] = new Dictionary<string, string>() { { "en", message } };
             noti["include_player_ids"] = inc;
-            noti["send_after"] = DateTime.Now.ToUniversalTime().AddSeconds(delay).ToString("U");
+            noti["send_after"] = DateTime.Now.ToUniversalTime().AddSeconds(delay).ToString("yyyy-MM-dd HH:mm:ss 'GMT+0000'", System.Globalization.CultureInfo.InvariantCulture);
             // The caller's string is nested under a "data" key inside the payload's data object.
             noti["data"] = new Dictionary<string, object>() { { "data", data } };
             // Both callbacks only print; the response dictionaries are not inspected.
