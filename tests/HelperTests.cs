@@ -134,10 +134,22 @@ public class HelperTests
         Click(view.WorldToScreenPoint(b.transform.position), KeyCode.LeftShift);
         Assert.True(selected(a) && !selected(b));
 
-        Input.SetKey(KeyCode.F, true);
-        Host.Frame(1 / 30f);
-        Input.SetKey(KeyCode.F, false);
+        void Frame()
+        {
+            Input.SetKey(KeyCode.F, true);
+            Host.Frame(1 / 30f);
+            Input.SetKey(KeyCode.F, false);
+        }
+        Frame();
         Assert.Equal(15, Vector3.Distance(camera.position, a.transform.position), 3);
+
+        GameObject c = Box(new Vector3(2, 3, 0));
+        c.GetComponent<Renderer>().sharedMaterial = material;
+        Click(view.WorldToScreenPoint(b.transform.position), KeyCode.LeftShift);
+        Click(view.WorldToScreenPoint(c.transform.position), KeyCode.LeftShift);
+        Assert.True(selected(a) && selected(b) && selected(c));
+        Frame();
+        Assert.Equal(15, Vector3.Distance(camera.position, new Vector3(2 / 3f, 1, 0)), 3);
 
         Click(new Vector3(1, 1, 0));
         Assert.False(selected(a) || selected(b));

@@ -207,9 +207,10 @@ namespace seltenex.server
                         for (int i = 1; i < selectedObjects.Count; i++)
                         {
                             selec = (GameObject)selectedObjects[i];
-                            // Running halving of positions. Example: x at 0, 0 and 6 gives 3.
-                            av = (av + selec.transform.position) / 2;
+                            // Sum of positions, divided by their count below. Example: x at 0, 0 and 6 gives 2.
+                            av = av + selec.transform.position;
                         }
+                        av = av / selectedObjects.Count;
                         this.transform.position = av;
                         orbitVector.transform.position = av;
                         this.transform.Translate(dirFromBack);
