@@ -264,8 +264,11 @@ public class HelperTests
         TextWriter console = Console.Out;
         Console.SetOut(log);
         data._serilaze_game_object(source);
+        data._serilaze_game_object(new GameObject("bare"));
         Console.SetOut(console);
-        string json = log.ToString().Split('\n').Single(l => l.StartsWith("{\"Transform\""));
+        string[] written = log.ToString().Split('\n').Where(l => l.StartsWith("{\"Transform\"")).ToArray();
+        string json = written[0];
+        Assert.Equal(new[] { "Transform" }, Newtonsoft.Json.Linq.JObject.Parse(written[1]).Properties().Select(p => p.Name));
         Assert.DoesNotContain("UnityEngine", json);
 
         string path = Path.GetTempFileName();

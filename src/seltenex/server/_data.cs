@@ -87,10 +87,16 @@ namespace seltenex.server
             
             _s_transform(_object);
 			_json += "\"Transform\":" + json_transform;
-            _s_camera(_object);
-            _json += ",\"Camera\":" + json_camera;
-            _s_rigidbody(_object);
-            _json += ",\"Rigidbody\":" + json_rigidbody;
+            if (_object.GetComponent<Camera>())
+            {
+                _s_camera(_object);
+                _json += ",\"Camera\":" + json_camera;
+            }
+            if (_object.GetComponent<Rigidbody>())
+            {
+                _s_rigidbody(_object);
+                _json += ",\"Rigidbody\":" + json_rigidbody;
+            }
 
             foreach (var item in components)
             {
