@@ -186,7 +186,7 @@ public class game_cs : MonoBehaviour {
         }
         if(state != "game"){
             if(isSliding && haveSwipe == false&& canSwipe == true){
-                if(drag_vec.x < Screen.width/10*.5f){
+                if(drag_vec.x < -Screen.width/10*.5f){
                     print ("L");
                     act_Level_plus();
                     haveSwipe = true;
@@ -546,6 +546,7 @@ public class game_cs : MonoBehaviour {
                                 loading_level = false;
                             },
                             onFail=>{
+                                StartCoroutine(wfs_CheckConnection());
                                 loading_level = false;
                             },
                             key
@@ -557,6 +558,9 @@ public class game_cs : MonoBehaviour {
                         print (Level_json);
                         var results = _data._json_array(Level_json, "Items");
                         if(Level_json != string.Empty && results.Length > 0){
+                            TotalPlays = PlayerPrefs.GetInt("total_play",0);
+                            TotalPlays++;
+                            PlayerPrefs.SetInt("total_play",TotalPlays);
                             ShowAd();
                             instance_scene();
                             state = "game";
@@ -740,11 +744,11 @@ public class game_cs : MonoBehaviour {
         }
         key = "C_"+Chapter.ToString()+"_L_"+Level.ToString();
         var _year = DateTime.Now.Year.ToString();
-        var _mon = DateTime.Now.Month.ToString();
-        var _day = DateTime.Now.Day.ToString();
-        var _hr = DateTime.Now.Hour.ToString();
-        var _min = DateTime.Now.Minute.ToString();
-        var _sec = DateTime.Now.Second.ToString();
+        var _mon = DateTime.Now.Month.ToString("00");
+        var _day = DateTime.Now.Day.ToString("00");
+        var _hr = DateTime.Now.Hour.ToString("00");
+        var _min = DateTime.Now.Minute.ToString("00");
+        var _sec = DateTime.Now.Second.ToString("00");
         var id = _year+_mon+_day+"-"+_hr+_min+_sec;
         _insert.insert(
             "Levels",

@@ -104,6 +104,7 @@ public class EditorTests
         Program.Press("btn_update_level");
         Assert.True(Fixture.Until(() => Fixture.Sql("SELECT json FROM Levels WHERE level = 'C_1_L_1'").Count == 1));
         Assert.Equal(string.Join(",", placed), Fixture.Sql("SELECT json FROM Levels WHERE level = 'C_1_L_1'")[0]);
+        Assert.Matches(@"^\d{8}-\d{6}$", Fixture.Sql("SELECT version FROM Levels WHERE level = 'C_1_L_1'")[0]);
 
         PlayerPrefs.DeleteAll();
         Program.Press("btn_Restart");

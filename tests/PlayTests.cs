@@ -54,11 +54,14 @@ public class PlayTests
         Assert.Equal("menu", game.state);
     }
 
-    [Fact]
-    public void Without_a_connection_check_connection_shows_then_the_selection()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Without_a_connection_or_an_answer_check_connection_shows_then_the_selection(bool connected)
     {
         game_cs game = Fixture.Start();
-        _server._check_internet_url = "http://127.0.0.1:1/";
+        if (connected) _server.server_php += ".missing";
+        else _server._check_internet_url = "http://127.0.0.1:1/";
         Program.Press("act_PlayLevel");
         Assert.True(Fixture.Until(() => game.CheckConnection_obj.activeSelf));
         Assert.True(Fixture.Until(() => !game.CheckConnection_obj.activeSelf && game.geo_level_ui.activeSelf));
