@@ -304,6 +304,7 @@ namespace UnityEngine
                     c.destroyed = true;
                     c.gameObject.components.Remove(c);
                 }
+                else o.destroyed = true;
             }
             destroying.Clear();
             if (levelToLoad is int level)

@@ -14,16 +14,20 @@ using Newtonsoft.Json.Serialization;
 namespace UnityEngine
 {
     /// <summary>A GET, or a POST of a form; done when the answer is in. error is null on success.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
+        readonly HttpRequestMessage message;
         readonly Task request;
         public string text { get; private set; } = "";
         public string error { get; private set; }
         public bool isDone => request.IsCompleted;
 
-        public WWW(string url) { request = Send(new HttpRequestMessage(HttpMethod.Get, url)); }
-        public WWW(string url, WWWForm form) { request = Send(new HttpRequestMessage(HttpMethod.Post, url) { Content = form.Content() }); }
+        public WWW(string url) { request = Send(message = new HttpRequestMessage(HttpMethod.Get, url)); }
+        public WWW(string url, WWWForm form) { request = Send(message = new HttpRequestMessage(HttpMethod.Post, url) { Content = form.Content() }); }
+
+        /// <summary>Releases the request and the form it sent.</summary>
+        public void Dispose() => message.Dispose();
 
         async Task Send(HttpRequestMessage message)
         {

@@ -72,7 +72,7 @@ namespace seltenex.server
                 if (_visulise == true)
                 {
                     //visuals,
-                    Debug.DrawRay(_object.transform.position, to_ray * _detect_distance, Color.green);
+                    Debug.DrawRay(_object.transform.position, to_ray, Color.green);
                     Debug.DrawRay(_object.transform.position, surface_vec_front * _detect_distance, Color.blue);
                 }
             }
@@ -82,7 +82,7 @@ namespace seltenex.server
                 if (_visulise == true)
                 {
                     //visuals,
-                    Debug.DrawRay(_object.transform.position, to_ray * _detect_distance, Color.green);
+                    Debug.DrawRay(_object.transform.position, to_ray, Color.green);
                     Debug.DrawRay(_object.transform.position, surface_vec_right * _detect_distance, Color.red);
                 }
             }
@@ -114,7 +114,7 @@ namespace seltenex.server
             if (_visulise == true)
             {
                 //visuals,
-                Debug.DrawRay(_origin, to_ray * _detect_distance, Color.green);
+                Debug.DrawRay(_origin, to_ray, Color.green);
                 Debug.DrawRay(_origin, surface_vec * _detect_distance, Color.yellow);
             }
 

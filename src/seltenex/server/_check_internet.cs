@@ -37,6 +37,7 @@ namespace seltenex.server
             {
                 _connected_delegat(true);
             }
+            www.Dispose();
             Destroy(gameObject);
         }
     }

@@ -76,8 +76,11 @@ namespace seltenex.server
                 }
             }
 
-            // index must stay below the array length; switching to a shorter array without
-            // resetting it could exceed the bounds.
+            // A switch to a shorter array starts it over from its first entry.
+            if (index >= _in_amplitude_ar.Length)
+            {
+                index = 0;
+            }
             amplitude = _in_amplitude_ar[index];
 
             if (master_stop == false)
@@ -101,8 +104,9 @@ namespace seltenex.server
                     // faster. Example: 180 °/s with amplitude 0.5 gives 360 °/s, which is half a
                     // cycle in 0.5 s.
                     t += _in_deg_per_sec * (1 / (Mathf.Abs(amplitude * _in_amplitude_multiplyer))) * (Time.deltaTime);
-                    // Each array entry covers one half-sine, from 0 to 180 degrees.
-                    if (t >= 180)
+                    // Each array entry covers one half-sine, from 0 to 180 degrees. A zero amplitude
+                    // in a frame of no time gives NaN: that entry ends too.
+                    if (t >= 180 || float.IsNaN(t))
                     {
                         index += 1;
                         t = 0;

@@ -87,6 +87,7 @@ namespace seltenex.server
                 }
             }
 
+            PHP.Dispose();
             loading = false;
             Destroy(gameObject);
 

@@ -58,6 +58,7 @@ namespace seltenex.server
             Texture2D _texture = TextureReadable(upload_image);
             TextureScale.Bilinear(_texture, 256, 256);
             byte[] img_bytes = _texture.EncodeToJPG();
+            Destroy(_texture);
 
             form.AddBinaryData("fileToUpload", img_bytes, save_name, "image/jpg");
             WWW PHP = new WWW(path, form);
@@ -81,6 +82,7 @@ namespace seltenex.server
                 }
             }
 
+            PHP.Dispose();
             Destroy(gameObject);
         }
     }

@@ -89,7 +89,7 @@ namespace seltenex.server
                 print("Error : " + PHP.error);
                 if (_fail_delegat != null)
                 {
-                    _fail_delegat(null);
+                    _fail_delegat(PHP.error);
                 }
 
             }
@@ -106,6 +106,7 @@ namespace seltenex.server
                 }
             }
 
+            PHP.Dispose();
             loading = false;
             Destroy(gameObject);
         }

@@ -105,9 +105,8 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    // The drawn vector is the direction already scaled by the range, times the
-                    // range again. Example: 1.1 × 1.1 = 1.21 units long.
-                    Debug.DrawRay(_player.transform.position, wood_fwd * _in_radius * _in_radius_world_f, Color.white);
+                    // The drawn vector is the cast itself: the direction scaled by the range.
+                    Debug.DrawRay(_player.transform.position, wood_fwd, Color.white);
                 }
 
 
@@ -127,7 +126,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_back * _in_radius * _in_radius_world_b, Color.white);
+                    Debug.DrawRay(_player.transform.position, wood_back, Color.white);
                 }
 
 
@@ -147,7 +146,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_up * _in_radius * _in_radius_world_u, Color.white);
+                    Debug.DrawRay(_player.transform.position, wood_up, Color.white);
                 }
 
 
@@ -167,7 +166,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_down * _in_radius * _in_radius_world_d, Color.white);
+                    Debug.DrawRay(_player.transform.position, wood_down, Color.white);
                 }
 
 
@@ -187,7 +186,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_left * _in_radius * _in_radius_world_l, Color.white);
+                    Debug.DrawRay(_player.transform.position, wood_left, Color.white);
                 }
 
 
@@ -207,7 +206,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_right * _in_radius * _in_radius_world_r, Color.white);
+                    Debug.DrawRay(_player.transform.position, wood_right, Color.white);
                 }
                 ///////////////////////////////////
                 RaycastHit lf_hitInfo;
@@ -228,7 +227,7 @@ namespace seltenex.server
                 {
                     // Debug colours: blue for front, red for left, green for up, yellow for the
                     // rest.
-                    Debug.DrawRay(_player.transform.position, linear_fwd * _in_radius * _in_radius_local_f, Color.blue);
+                    Debug.DrawRay(_player.transform.position, linear_fwd, Color.blue);
                 }
 
                 RaycastHit lb_hitInfo;
@@ -245,7 +244,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fback * _in_radius * _in_radius_local_b, Color.yellow);
+                    Debug.DrawRay(_player.transform.position, linear_fback, Color.yellow);
                 }
 
                 RaycastHit lu_hitInfo;
@@ -262,7 +261,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fup * _in_radius * _in_radius_local_u, Color.green);
+                    Debug.DrawRay(_player.transform.position, linear_fup, Color.green);
                 }
 
                 RaycastHit ld_hitInfo;
@@ -279,7 +278,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fdown * _in_radius * _in_radius_local_d, Color.yellow);
+                    Debug.DrawRay(_player.transform.position, linear_fdown, Color.yellow);
                 }
 
                 RaycastHit ll_hitInfo;
@@ -296,7 +295,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fleft * _in_radius * _in_radius_local_l, Color.red);
+                    Debug.DrawRay(_player.transform.position, linear_fleft, Color.red);
                 }
 
                 RaycastHit lr_hitInfo;
@@ -313,7 +312,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fright * _in_radius * _in_radius_local_r, Color.yellow);
+                    Debug.DrawRay(_player.transform.position, linear_fright, Color.yellow);
                 }
                 /////////////////////////////////
             }

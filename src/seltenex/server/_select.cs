@@ -102,7 +102,7 @@ namespace seltenex.server
                 print("Error : " + PHP.error);
                 if(_fail_delegat != null)
                 {
-                    _fail_delegat(null);
+                    _fail_delegat(PHP.error);
                 }
             }
             else
@@ -116,6 +116,7 @@ namespace seltenex.server
                 }
             }
 
+            PHP.Dispose();
             loading = false;
             Destroy(gameObject);
         }

@@ -103,6 +103,7 @@ namespace seltenex.server
                 }
             }
 
+            PHP.Dispose();
             loading = false;
             Destroy(gameObject);
         }
