@@ -17,7 +17,6 @@ namespace seltenex.server
         string[,] items;
         string condition;
         string[] condition_values;
-        List<string> values = new List<string>();
         public string _out_json;
 
         string sql = string.Empty;
@@ -43,7 +42,6 @@ namespace seltenex.server
             path = _server.server_php;
 
             string update_vars = string.Empty;
-            values.Clear();
 
             for (int i = 0; i < items.Length / 2; i++)
             {
@@ -55,9 +53,7 @@ namespace seltenex.server
                 {
                     update_vars += "," + _server._name(items[i, 0]) + "=?";
                 }
-                values.Add(items[i, 1]);
             }
-            values.AddRange(condition_values);
 
             sql = "UPDATE " + _server._name(table) + " SET "
             + update_vars
@@ -74,7 +70,11 @@ namespace seltenex.server
             form.AddField("PROC", "UPDATE");
             form.AddField("DB", _server._db_name);
             form.AddField("SQL", sql);
-            foreach (string value in values)
+            for (int i = 0; i < items.Length / 2; i++)
+            {
+                form.AddField("PARAMS[]", items[i, 1]);
+            }
+            foreach (string value in condition_values)
             {
                 form.AddField("PARAMS[]", value);
             }
