@@ -163,8 +163,8 @@ public class game_cs : MonoBehaviour {
         if(intsnap == 0){
             snap_degree = (int)shoot_degree;
         }
-        tx = Mathf.Sin(0.017453292f * snap_degree)*7;
-        ty = Mathf.Cos(0.017453292f * snap_degree)*7;
+        tx = Mathf.Sin(Mathf.Deg2Rad * snap_degree)*7;
+        ty = Mathf.Cos(Mathf.Deg2Rad * snap_degree)*7;
 
         H_deg = Chapter*60+200;
         H_factor = (H_deg/360)+1;
