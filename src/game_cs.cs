@@ -94,7 +94,6 @@ public class game_cs : MonoBehaviour {
     void Start(){
         edit = false;
         PlayerPrefs.SetInt("ad_interval",0);
-        _onesignal_object one_object = new _onesignal_object();
         gameObject.AddComponent<_onesignal_object>();
         TotalPlays = PlayerPrefs.GetInt("total_play",0);
         ad_show = PlayerPrefs.GetInt("ad_show",0);
@@ -261,8 +260,7 @@ public class game_cs : MonoBehaviour {
             if(!isSliding){
             if(!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()){
                 print("shoot");
-                GameObject obj_Gun;
-                obj_Gun = Instantiate(pref_stone,geo_aim.transform.position + geo_aim.transform.TransformDirection(Vector3.forward),geo_aim.transform.rotation);
+                Instantiate(pref_stone,geo_aim.transform.position + geo_aim.transform.TransformDirection(Vector3.forward),geo_aim.transform.rotation);
                 Instantiate (pref_shoot_sfx);
                 Destroy(geo_aim);
                 if(!edit){
@@ -621,17 +619,17 @@ public class game_cs : MonoBehaviour {
             _item gameobject = new _item();
             JsonUtility.FromJsonOverwrite(item,gameobject); 
             if(gameobject.type == "shoot"){
-                gameObject = (UnityEngine.GameObject)Instantiate(pref_shoot, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
+                gameObject = Instantiate(pref_shoot, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
                 Instance_list.Add(gameObject);
                 gameObject.AddComponent<_item>();
                 gameObject.GetComponent<Ball_cs>().json = item;
             }else if(gameobject.type == "bounce"){
-                gameObject = (UnityEngine.GameObject)Instantiate(pref_bounce, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
+                gameObject = Instantiate(pref_bounce, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
                 Instance_list.Add(gameObject);
                 gameObject.AddComponent<_item>();
                 gameObject.GetComponent<Ball_cs>().json = item;
             }else if(gameobject.type == "ball"){
-                gameObject = (UnityEngine.GameObject)Instantiate(pref_ball, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
+                gameObject = Instantiate(pref_ball, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
                 Instance_list.Add(gameObject);
                 Orbs+=1;
                 gameObject.AddComponent<_item>();
@@ -660,19 +658,19 @@ public class game_cs : MonoBehaviour {
         
         UnityEngine.GameObject gameObject = null;
         if(type == "shoot"){
-            gameObject = (UnityEngine.GameObject)Instantiate(pref_shoot, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
+            gameObject = Instantiate(pref_shoot, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
             Instance_list.Add(gameObject);
             _item item = gameObject.AddComponent<_item>();
             item.type = type;
         }
         if(type == "ball"){
-            gameObject = (UnityEngine.GameObject)Instantiate(pref_ball, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
+            gameObject = Instantiate(pref_ball, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
             Instance_list.Add(gameObject);
             _item item = gameObject.AddComponent<_item>();
             item.type = type;
         }
         if(type == "bounce"){
-            gameObject = (UnityEngine.GameObject)Instantiate(pref_bounce, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
+            gameObject = Instantiate(pref_bounce, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
             Instance_list.Add(gameObject);
             _item item = gameObject.AddComponent<_item>();
             item.type = type;
