@@ -429,8 +429,8 @@ public class game_cs : MonoBehaviour {
         total_stars = 0;
         for(int i = 1;i <= 50;i++){
             for(int j=1;j<=7;j++){
-                string string_count = "colect_C_" + i.ToString()+"_L_"+j.ToString();
-                int count = PlayerPrefs.GetInt(string_count,0);
+                string count_key = "colect_C_" + i.ToString()+"_L_"+j.ToString();
+                int count = PlayerPrefs.GetInt(count_key,0);
                 total_stars = total_stars + count;
             }
         }
@@ -438,20 +438,20 @@ public class game_cs : MonoBehaviour {
         for(int k = 1;k <=7;k++){
             string Level_colec_string = "colect_C_"+Chapter+"_L_"+k.ToString();
             int Level_colec_int = PlayerPrefs.GetInt(Level_colec_string,0);
-            float floating_value = 0;
+            float mask_height = 0;
             if(Level_colec_int == 0){
-                floating_value = 0f;
+                mask_height = 0f;
             }
             if(Level_colec_int == 1){
-                floating_value = 15f;
+                mask_height = 15f;
             }
             if(Level_colec_int == 2){
-                floating_value = 30f;
+                mask_height = 30f;
             }
             if(Level_colec_int == 3){
-                floating_value = 55f;
+                mask_height = 55f;
             }
-            geo_levels[k-1].GetComponent<lvl_btn>().mask_trf.sizeDelta = new Vector2(100,floating_value);
+            geo_levels[k-1].GetComponent<lvl_btn>().mask_trf.sizeDelta = new Vector2(100,mask_height);
         }
 
         if(Chapter == 1){
@@ -612,28 +612,28 @@ public class game_cs : MonoBehaviour {
     void instance_scene(){
         Orbs = 0;
         Instance_list.Clear();
-        UnityEngine.GameObject gameObject;
+        GameObject instance;
         var results = _data._json_array(Level_json, "Items");
         foreach (string item in results) {
             print("\n"+item);
-            _item gameobject = new _item();
-            JsonUtility.FromJsonOverwrite(item,gameobject); 
-            if(gameobject.type == "shoot"){
-                gameObject = Instantiate(pref_shoot, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
-                Instance_list.Add(gameObject);
-                gameObject.AddComponent<_item>();
-                gameObject.GetComponent<Ball_cs>().json = item;
-            }else if(gameobject.type == "bounce"){
-                gameObject = Instantiate(pref_bounce, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
-                Instance_list.Add(gameObject);
-                gameObject.AddComponent<_item>();
-                gameObject.GetComponent<Ball_cs>().json = item;
-            }else if(gameobject.type == "ball"){
-                gameObject = Instantiate(pref_ball, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
-                Instance_list.Add(gameObject);
+            _item parsed_item = new _item();
+            JsonUtility.FromJsonOverwrite(item,parsed_item); 
+            if(parsed_item.type == "shoot"){
+                instance = Instantiate(pref_shoot, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
+                Instance_list.Add(instance);
+                instance.AddComponent<_item>();
+                instance.GetComponent<Ball_cs>().json = item;
+            }else if(parsed_item.type == "bounce"){
+                instance = Instantiate(pref_bounce, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
+                Instance_list.Add(instance);
+                instance.AddComponent<_item>();
+                instance.GetComponent<Ball_cs>().json = item;
+            }else if(parsed_item.type == "ball"){
+                instance = Instantiate(pref_ball, new Vector3(0,0,-25), Quaternion.identity,geo_Game.transform);
+                Instance_list.Add(instance);
                 Orbs+=1;
-                gameObject.AddComponent<_item>();
-                gameObject.GetComponent<Ball_cs>().json = item;
+                instance.AddComponent<_item>();
+                instance.GetComponent<Ball_cs>().json = item;
             }
         }
         PlayerPrefs.SetString(level_key,Level_json);
@@ -656,27 +656,27 @@ public class game_cs : MonoBehaviour {
     }
     public void btn_add_item_edit(string type){
         
-        UnityEngine.GameObject gameObject = null;
+        GameObject instance = null;
         if(type == "shoot"){
-            gameObject = Instantiate(pref_shoot, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
-            Instance_list.Add(gameObject);
-            _item item = gameObject.AddComponent<_item>();
+            instance = Instantiate(pref_shoot, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
+            Instance_list.Add(instance);
+            _item item = instance.AddComponent<_item>();
             item.type = type;
         }
         if(type == "ball"){
-            gameObject = Instantiate(pref_ball, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
-            Instance_list.Add(gameObject);
-            _item item = gameObject.AddComponent<_item>();
+            instance = Instantiate(pref_ball, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
+            Instance_list.Add(instance);
+            _item item = instance.AddComponent<_item>();
             item.type = type;
         }
         if(type == "bounce"){
-            gameObject = Instantiate(pref_bounce, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
-            Instance_list.Add(gameObject);
-            _item item = gameObject.AddComponent<_item>();
+            instance = Instantiate(pref_bounce, new Vector3(0,0,0), Quaternion.identity,geo_Game.transform);
+            Instance_list.Add(instance);
+            _item item = instance.AddComponent<_item>();
             item.type = type;
         }
-        if(gameObject != null){
-            item_edits_list.Add(gameObject);
+        if(instance != null){
+            item_edits_list.Add(instance);
         }
         
     }
@@ -747,12 +747,12 @@ public class game_cs : MonoBehaviour {
         var _hr = DateTime.Now.Hour.ToString("00");
         var _min = DateTime.Now.Minute.ToString("00");
         var _sec = DateTime.Now.Second.ToString("00");
-        var id = _year+_mon+_day+"-"+_hr+_min+_sec;
+        var version = _year+_mon+_day+"-"+_hr+_min+_sec;
         _insert.insert(
             "Levels",
             new string[,]{
                 { "level", key },
-                { "version", id },
+                { "version", version },
                 { "json", jsonFull },
             },
             null,
