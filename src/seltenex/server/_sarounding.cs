@@ -87,9 +87,9 @@ namespace seltenex.server
                 //if got player
                 RaycastHit wf_hitInfo;
                 // Ray range is _in_radius times the per-direction factor. Example: 1.1 × 1 = 1.1.
-                Vector3 wood_fwd = Vector3.forward * _in_radius * _in_radius_world_f;
+                Vector3 world_front_ray = Vector3.forward * _in_radius * _in_radius_world_f;
                 // The default mask of -1 includes every layer.
-                if (Physics.Raycast(_player.transform.position, wood_fwd, out wf_hitInfo, _in_radius * _in_radius_world_f, _in_mask.value))
+                if (Physics.Raycast(_player.transform.position, world_front_ray, out wf_hitInfo, _in_radius * _in_radius_world_f, _in_mask.value))
                 {
                     _world_front = wf_hitInfo.transform.gameObject;
                     _world_front_dist = Vector3.Distance(_player.transform.position, wf_hitInfo.point);
@@ -106,13 +106,13 @@ namespace seltenex.server
                 if (_draw)
                 {
                     // The drawn vector is the cast itself: the direction scaled by the range.
-                    Debug.DrawRay(_player.transform.position, wood_fwd, Color.white);
+                    Debug.DrawRay(_player.transform.position, world_front_ray, Color.white);
                 }
 
 
                 RaycastHit wb_hitInfo;
-                Vector3 wood_back = Vector3.back * _in_radius * _in_radius_world_b;
-                if (Physics.Raycast(_player.transform.position, wood_back, out wb_hitInfo, _in_radius * _in_radius_world_b, _in_mask.value))
+                Vector3 world_back_ray = Vector3.back * _in_radius * _in_radius_world_b;
+                if (Physics.Raycast(_player.transform.position, world_back_ray, out wb_hitInfo, _in_radius * _in_radius_world_b, _in_mask.value))
                 {
                     _world_back = wb_hitInfo.transform.gameObject;
                     _world_back_dist = Vector3.Distance(_player.transform.position, wb_hitInfo.point);
@@ -126,13 +126,13 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_back, Color.white);
+                    Debug.DrawRay(_player.transform.position, world_back_ray, Color.white);
                 }
 
 
                 RaycastHit wu_hitInfo;
-                Vector3 wood_up = Vector3.up * _in_radius * _in_radius_world_u;
-                if (Physics.Raycast(_player.transform.position, wood_up, out wu_hitInfo, _in_radius * _in_radius_world_u, _in_mask.value))
+                Vector3 world_up_ray = Vector3.up * _in_radius * _in_radius_world_u;
+                if (Physics.Raycast(_player.transform.position, world_up_ray, out wu_hitInfo, _in_radius * _in_radius_world_u, _in_mask.value))
                 {
                     _world_up = wu_hitInfo.transform.gameObject;
                     _world_up_dist = Vector3.Distance(_player.transform.position, wu_hitInfo.point);
@@ -146,13 +146,13 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_up, Color.white);
+                    Debug.DrawRay(_player.transform.position, world_up_ray, Color.white);
                 }
 
 
                 RaycastHit wd_hitInfo;
-                Vector3 wood_down = Vector3.down * _in_radius * _in_radius_world_d;
-                if (Physics.Raycast(_player.transform.position, wood_down, out wd_hitInfo, _in_radius * _in_radius_world_d, _in_mask.value))
+                Vector3 world_down_ray = Vector3.down * _in_radius * _in_radius_world_d;
+                if (Physics.Raycast(_player.transform.position, world_down_ray, out wd_hitInfo, _in_radius * _in_radius_world_d, _in_mask.value))
                 {
                     _world_down = wd_hitInfo.transform.gameObject;
                     _world_down_dist = Vector3.Distance(_player.transform.position, wd_hitInfo.point);
@@ -166,13 +166,13 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_down, Color.white);
+                    Debug.DrawRay(_player.transform.position, world_down_ray, Color.white);
                 }
 
 
                 RaycastHit wl_hitInfo;
-                Vector3 wood_left = Vector3.left * _in_radius * _in_radius_world_l;
-                if (Physics.Raycast(_player.transform.position, wood_left, out wl_hitInfo, _in_radius * _in_radius_world_l, _in_mask.value))
+                Vector3 world_left_ray = Vector3.left * _in_radius * _in_radius_world_l;
+                if (Physics.Raycast(_player.transform.position, world_left_ray, out wl_hitInfo, _in_radius * _in_radius_world_l, _in_mask.value))
                 {
                     _world_left = wl_hitInfo.transform.gameObject;
                     _world_left_dist = Vector3.Distance(_player.transform.position, wl_hitInfo.point);
@@ -186,13 +186,13 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_left, Color.white);
+                    Debug.DrawRay(_player.transform.position, world_left_ray, Color.white);
                 }
 
 
                 RaycastHit wr_hitInfo;
-                Vector3 wood_right = Vector3.right * _in_radius * _in_radius_world_r;
-                if (Physics.Raycast(_player.transform.position, wood_right, out wr_hitInfo, _in_radius * _in_radius_world_r, _in_mask.value))
+                Vector3 world_right_ray = Vector3.right * _in_radius * _in_radius_world_r;
+                if (Physics.Raycast(_player.transform.position, world_right_ray, out wr_hitInfo, _in_radius * _in_radius_world_r, _in_mask.value))
                 {
                     _world_right = wr_hitInfo.transform.gameObject;
                     _world_right_dist = Vector3.Distance(_player.transform.position, wr_hitInfo.point);
@@ -206,14 +206,14 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, wood_right, Color.white);
+                    Debug.DrawRay(_player.transform.position, world_right_ray, Color.white);
                 }
                 ///////////////////////////////////
                 RaycastHit lf_hitInfo;
                 // TransformDirection rotates by the player's rotation, so the local rays follow
                 // the player's facing while the world rays do not.
-                Vector3 linear_fwd = _player.transform.TransformDirection(Vector3.forward * _in_radius * _in_radius_local_f);
-                if (Physics.Raycast(_player.transform.position, linear_fwd, out lf_hitInfo, _in_radius * _in_radius_local_f, _in_mask.value))
+                Vector3 local_front_ray = _player.transform.TransformDirection(Vector3.forward * _in_radius * _in_radius_local_f);
+                if (Physics.Raycast(_player.transform.position, local_front_ray, out lf_hitInfo, _in_radius * _in_radius_local_f, _in_mask.value))
                 {
                     _local_front = lf_hitInfo.transform.gameObject;
                     _local_front_dist = Vector3.Distance(_player.transform.position, lf_hitInfo.point);
@@ -227,12 +227,12 @@ namespace seltenex.server
                 {
                     // Debug colours: blue for front, red for left, green for up, yellow for the
                     // rest.
-                    Debug.DrawRay(_player.transform.position, linear_fwd, Color.blue);
+                    Debug.DrawRay(_player.transform.position, local_front_ray, Color.blue);
                 }
 
                 RaycastHit lb_hitInfo;
-                Vector3 linear_fback = _player.transform.TransformDirection(Vector3.back * _in_radius * _in_radius_local_b);
-                if (Physics.Raycast(_player.transform.position, linear_fback, out lb_hitInfo, _in_radius * _in_radius_local_b, _in_mask.value))
+                Vector3 local_back_ray = _player.transform.TransformDirection(Vector3.back * _in_radius * _in_radius_local_b);
+                if (Physics.Raycast(_player.transform.position, local_back_ray, out lb_hitInfo, _in_radius * _in_radius_local_b, _in_mask.value))
                 {
                     _local_back = lb_hitInfo.transform.gameObject;
                     _local_back_dist = Vector3.Distance(_player.transform.position, lb_hitInfo.point);
@@ -244,12 +244,12 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fback, Color.yellow);
+                    Debug.DrawRay(_player.transform.position, local_back_ray, Color.yellow);
                 }
 
                 RaycastHit lu_hitInfo;
-                Vector3 linear_fup = _player.transform.TransformDirection(Vector3.up * _in_radius * _in_radius_local_u);
-                if (Physics.Raycast(_player.transform.position, linear_fup, out lu_hitInfo, _in_radius * _in_radius_local_u, _in_mask.value))
+                Vector3 local_up_ray = _player.transform.TransformDirection(Vector3.up * _in_radius * _in_radius_local_u);
+                if (Physics.Raycast(_player.transform.position, local_up_ray, out lu_hitInfo, _in_radius * _in_radius_local_u, _in_mask.value))
                 {
                     _local_up = lu_hitInfo.transform.gameObject;
                     _local_up_dist = Vector3.Distance(_player.transform.position, lu_hitInfo.point);
@@ -261,12 +261,12 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fup, Color.green);
+                    Debug.DrawRay(_player.transform.position, local_up_ray, Color.green);
                 }
 
                 RaycastHit ld_hitInfo;
-                Vector3 linear_fdown = _player.transform.TransformDirection(Vector3.down * _in_radius * _in_radius_local_d);
-                if (Physics.Raycast(_player.transform.position, linear_fdown, out ld_hitInfo, _in_radius * _in_radius_local_d, _in_mask.value))
+                Vector3 local_down_ray = _player.transform.TransformDirection(Vector3.down * _in_radius * _in_radius_local_d);
+                if (Physics.Raycast(_player.transform.position, local_down_ray, out ld_hitInfo, _in_radius * _in_radius_local_d, _in_mask.value))
                 {
                     _local_down = ld_hitInfo.transform.gameObject;
                     _local_down_dist = Vector3.Distance(_player.transform.position, ld_hitInfo.point);
@@ -278,12 +278,12 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fdown, Color.yellow);
+                    Debug.DrawRay(_player.transform.position, local_down_ray, Color.yellow);
                 }
 
                 RaycastHit ll_hitInfo;
-                Vector3 linear_fleft = _player.transform.TransformDirection(Vector3.left * _in_radius * _in_radius_local_l);
-                if (Physics.Raycast(_player.transform.position, linear_fleft, out ll_hitInfo, _in_radius * _in_radius_local_l, _in_mask.value))
+                Vector3 local_left_ray = _player.transform.TransformDirection(Vector3.left * _in_radius * _in_radius_local_l);
+                if (Physics.Raycast(_player.transform.position, local_left_ray, out ll_hitInfo, _in_radius * _in_radius_local_l, _in_mask.value))
                 {
                     _local_left = ll_hitInfo.transform.gameObject;
                     _local_left_dist = Vector3.Distance(_player.transform.position, ll_hitInfo.point);
@@ -295,12 +295,12 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fleft, Color.red);
+                    Debug.DrawRay(_player.transform.position, local_left_ray, Color.red);
                 }
 
                 RaycastHit lr_hitInfo;
-                Vector3 linear_fright = _player.transform.TransformDirection(Vector3.right * _in_radius * _in_radius_local_r);
-                if (Physics.Raycast(_player.transform.position, linear_fright, out lr_hitInfo, _in_radius * _in_radius_local_r, _in_mask.value))
+                Vector3 local_right_ray = _player.transform.TransformDirection(Vector3.right * _in_radius * _in_radius_local_r);
+                if (Physics.Raycast(_player.transform.position, local_right_ray, out lr_hitInfo, _in_radius * _in_radius_local_r, _in_mask.value))
                 {
                     _local_right = lr_hitInfo.transform.gameObject;
                     _local_right_dist = Vector3.Distance(_player.transform.position, lr_hitInfo.point);
@@ -312,7 +312,7 @@ namespace seltenex.server
                 }
                 if (_draw)
                 {
-                    Debug.DrawRay(_player.transform.position, linear_fright, Color.yellow);
+                    Debug.DrawRay(_player.transform.position, local_right_ray, Color.yellow);
                 }
                 /////////////////////////////////
             }
