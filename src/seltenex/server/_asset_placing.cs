@@ -12,9 +12,9 @@ namespace seltenex.server
 
         public void _launch()
         {
-            GameObject _launcher = Instantiate(_in_rocket, _in_origin.transform.position, _in_origin.transform.rotation);
-            Rigidbody _rigidbody = _launcher.AddComponent(typeof(Rigidbody)) as Rigidbody;
-            BoxCollider _boxcollider = _launcher.AddComponent(typeof(BoxCollider)) as BoxCollider;
+            GameObject _rocket = Instantiate(_in_rocket, _in_origin.transform.position, _in_origin.transform.rotation);
+            Rigidbody _rigidbody = _rocket.AddComponent<Rigidbody>();
+            _rocket.AddComponent<BoxCollider>();
             _rigidbody.AddRelativeForce(Vector3.forward * _in_force, ForceMode.VelocityChange);
         }
 
@@ -31,13 +31,11 @@ namespace seltenex.server
 
         public static Vector3 _normal_front_alignment(GameObject _object, Vector3 _ray_dir, Space _space = Space.Self, float _detect_distance = 1f, bool _visulise = true)
         {
-            Vector3 exit = _normal_alignment(Vector3.forward, _object, _ray_dir, _space, _detect_distance, _visulise);
-            return exit;
+            return _normal_alignment(Vector3.forward, _object, _ray_dir, _space, _detect_distance, _visulise);
         }
         public static Vector3 _normal_side_alignment(GameObject _object, Vector3 _ray_dir, Space _space = Space.Self, float _detect_distance = 1f, bool _visulise = true)
         {
-            Vector3 exit = _normal_alignment(Vector3.left, _object, _ray_dir, _space, _detect_distance, _visulise);
-            return exit;
+            return _normal_alignment(Vector3.left, _object, _ray_dir, _space, _detect_distance, _visulise);
         }
         private static Vector3 _normal_alignment(Vector3 _exit_vec, GameObject _object, Vector3 _ray_dir, Space _space = Space.Self, float _detect_distance = 1f, bool _visulise = true)
         {
@@ -123,10 +121,8 @@ namespace seltenex.server
         public static Vector3 _view_alignment_front(Vector3 from, Vector3 to)
 
         {
-            Vector3 exit=Vector3.forward;
             Vector3 difference = to - from;
             Vector3 direction = new Vector3(difference.x, 0f, difference.z).normalized;
-            Vector3 right = (Quaternion.AngleAxis(90, Vector3.up) * direction).normalized;
             Debug.DrawRay(to, direction*5f, Color.blue);
             return direction;
         }
@@ -134,7 +130,6 @@ namespace seltenex.server
         public static Vector3 _view_alignment_side(Vector3 from, Vector3 to)
 
         {
-            Vector3 exit = Vector3.forward;
             Vector3 difference = to - from;
             Vector3 direction = new Vector3(difference.x, 0f, difference.z).normalized;
             Vector3 right = (Quaternion.AngleAxis(90, Vector3.up) * direction).normalized;
