@@ -2,7 +2,6 @@ using UnityEngine;
 using System.IO;
 using SimpleJSON;
 using System;
-using System.Reflection;
 
 namespace seltenex.server
 {
@@ -101,7 +100,6 @@ namespace seltenex.server
             foreach (var item in components)
             {
                 var target_comp = item.GetType();                
-                FieldInfo[] fields = target_comp.GetFields(BindingFlags.Instance | BindingFlags.Public);
                 
                 try
                 {
@@ -205,10 +203,7 @@ namespace seltenex.server
 
         public static string _read_file(string path = "")
         {
-            string file = string.Empty;
-            file = File.ReadAllText(path);
-
-            return file;
+            return File.ReadAllText(path);
         }
 
         private bool ifEngineClasses(string _type, GameObject _object)
