@@ -15,15 +15,6 @@ namespace seltenex.server
 
         public static string _encryption_password = "password";
 
-        public static string _escape(string value)
-        {
-            if (value == null)
-            {
-                return null;
-            }
-            return value.Replace("\\", "\\\\").Replace("'", "\\'");
-        }
-
         /// <summary>A table or column name, quoted for SQL.</summary>
         public static string _name(string name)
         {
